@@ -35,6 +35,11 @@ namespace MineBex
         private Microsoft.Office.Core.CommandBarButton cbbTutorial = null;
         private Microsoft.Office.Core.CommandBarButton cbbAbout = null;
         private Microsoft.Office.Core.CommandBarButton cbbHomepage = null;
+        private Microsoft.Office.Core.CommandBarButton cbbSupport = null;
+
+        // Kept so that Outlook goes on raising ItemAdd on the shredder folders.
+        private Outlook.Items shredderItems = null;
+        private Outlook.Items deletedItems = null;
 
         [DllImport("user32.dll")]
         public static extern int FindWindow(string lpClassName, string lpWindowName);
@@ -137,6 +142,69 @@ namespace MineBex
 		public void OnAddInsUpdate(ref Array custom)
 		{
 		}
+
+		/// <summary>
+		///		Implements the OnStartupComplete method of the IDTExtensibility2 interface.
+		///		Receives notification that the host application has completed loading.
+		/// </summary>
+		/// <param term='custom'>
+		///		Array of parameters that are host application specific.
+		/// </param>
+		/// <seealso class='IDTExtensibility2' />
+		public void OnStartupComplete(ref Array custom)
+		{
+            try
+            {
+                commandBars = applicationObject.ActiveExplorer().CommandBars;
+                ixleTroBar = commandBars.Add("IxleTro", MsoBarPosition.msoBarTop, false, true);
+                ixleTroBar.Visible = true;
+
+                cbbDeleteButton = AddButton(ixleTroBar.Controls, "Delete", cbbDelete_Click);
+                cbpSD = (CommandBarPopup)ixleTroBar.Controls.Add(MsoControlType.msoControlPopup, oMissing, oMissing, oMissing, true);
+                cbpSD.Caption = "IxleTro";
+                cbbFreeSpace = AddButton(cbpSD.Controls, "Shred on shutdown", cbbFreeSpace_Click);
+                cbbRunShredder = AddButton(cbpSD.Controls, "Run Shredder", cbbRunShredder_Click);
+                cbbSettings = AddButton(cbpSD.Controls, "Settings", cbbSettings_Click);
+                cbbUpdate = AddButton(cbpSD.Controls, "Update", cbbUpdate_Click);
+                cbbRegister = AddButton(cbpSD.Controls, "Register", cbbRegister_Click);
+                cbbTutorial = AddButton(cbpSD.Controls, "Tutorial", cbbTutorial_Click);
+                cbbAbout = AddButton(cbpSD.Controls, "About", cbbAbout_Click);
+                cbbHomepage = AddButton(cbpSD.Controls, "Homepage", cbbHomepage_Click);
+                cbbSupport = AddButton(cbpSD.Controls, "Support", cbbSupport_Click);
+
+                SOSCheckLicense(true);
+
+                myActiveExplorers = new ActiveExplorers();
+                myActiveExplorers.Last_Explorer_Closed += new EventHandler(myActiveExplorers_Last_Explorer_Closed);
+                myExplorers = (Outlook.ExplorersClass)applicationObject.Explorers;
+                foreach (Outlook.Explorer explorer in myExplorers)
+                {
+                    myActiveExplorers.Add(explorer);
+                }
+                myExplorers.NewExplorer += new Outlook.ExplorersEvents_NewExplorerEventHandler(myActiveExplorers.Add);
+
+                applicationObject.OptionsPagesAdd += new Outlook.ApplicationEvents_11_OptionsPagesAddEventHandler(applicationObject_OptionsPagesAdd);
+                applicationObject.ActiveExplorer().BeforeFolderSwitch += new Outlook.ExplorerEvents_10_BeforeFolderSwitchEventHandler(Connect_BeforeFolderSwitch);
+
+                Outlook.MAPIFolder shredderFolder = SOSAddShredderFolder();
+                shredderItems = shredderFolder.Items;
+                shredderItems.ItemAdd += new Outlook.ItemsEvents_ItemAddEventHandler(Items_ItemAdd);
+                deletedItems = SOSGetDeletedFolder(shredderFolder).Items;
+                deletedItems.ItemAdd += new Outlook.ItemsEvents_ItemAddEventHandler(Items_ItemAdd_Deleted);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.ToString(), "IxleTro E-mail Shredder");
+            }
+		}
+
+        private CommandBarButton AddButton(CommandBarControls controls, string caption, _CommandBarButtonEvents_ClickEventHandler click)
+        {
+            CommandBarButton button = (CommandBarButton)controls.Add(MsoControlType.msoControlButton, oMissing, oMissing, oMissing, true);
+            button.Caption = caption;
+            button.Click += click;
+            return button;
+        }
 
 		/// <summary>
 		///		Implements the OnBeginShutdown method of the IDTExtensibility2 interface.
@@ -292,6 +360,12 @@ namespace MineBex
             }
             else
             {
+                // The companion answers 1 when a scheduled shred is due.
+                if (SendMessage.ID_APP_ISTIMEFORSCHEDULESHRED() == 1)
+                {
+                    iShredOnShutdown |= 1;
+                }
+
                 bool bDoShred = false;
                 // Any flag set means shredding is wanted unless a prompt below says no.
                 if (iShredOnShutdown != 0)
@@ -336,13 +410,13 @@ namespace MineBex
                         // get profiles
 
                         ProfMan.Profiles profiles = new Profiles();
+                        // Counts on across profiles, so every store of this run has its own value.
+                        int newIndex = 0;
                         // ProfMan collections are 1-based, hence starting at 1 and using <=.
                         for (int iProfIndex = 1; iProfIndex <= profiles.Count; iProfIndex++)
                         {
                             Profile profile = profiles[iProfIndex];
                             Services services = profile.Services;
-                            // Reset per profile, so a later profile's stores restart at PST0.
-                            int newIndex = 0;
                             for (int iServIndex = 1; iServIndex <= services.Count; iServIndex++)
                             {
                                 Service service = services[iServIndex];
@@ -361,12 +435,12 @@ namespace MineBex
                                         {
                                             key = Registry.CurrentUser.CreateSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\PST");
                                         }
-                                        else
+                                        else if (newIndex == 0)
                                         {
                                             // remove old pst;s
                                             string[] spNames = key.GetValueNames();
-                                            // Clears every stored value before each write, so only
-                                            // the last store found stays in the key.
+                                            // Clears the values of an earlier run before the first
+                                            // store is written.
                                             foreach (string str in spNames)
                                             {
                                                 key.DeleteValue(str);
@@ -450,9 +524,9 @@ namespace MineBex
                             // afterwards.
                             bytes = CountEmailsSize(SOSfolder, bytes);
 
-                            // amount carries over across stores, so the second store adds to the
-                            // first's count.
-                            amount = SITEmptyFolder(SOSfolder, amount);
+                            // This store's count goes into the total returned and the stored total.
+                            int shredded = SITEmptyFolder(SOSfolder, 0);
+                            amount += shredded;
                             String registryKeyIndex = "EmailsTotalShred";
 
                             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\Status", true);
@@ -467,12 +541,12 @@ namespace MineBex
                                 {
                                     // A missing or non-integer stored value throws and is treated
                                     // as zero.
-                                    amount += (int)key.GetValue(registryKeyIndex);
+                                    shredded += (int)key.GetValue(registryKeyIndex);
                                 }
                                 catch (Exception e)
                                 {
                                 }
-                                key.SetValue(registryKeyIndex, amount);
+                                key.SetValue(registryKeyIndex, shredded);
 
                                 Int64 iBytesAllready = 0;
                                 try
@@ -610,8 +684,17 @@ namespace MineBex
             // Register command always creates a new information page
             CreateStatusPage(SOSAddShredderFolder());
 
+            SOSCheckLicense(false);
+        }
+
+        /// <summary>
+        /// Asks the companion program for the license and enables or disables the licensed
+        /// buttons to match.
+        /// </summary>
+        private void SOSCheckLicense(bool DoSubscriptionCheck)
+        {
             // Check license
-            int license = SendMessage.ID_APP_OUTLOOK_START(false);
+            int license = SendMessage.ID_APP_OUTLOOK_START(DoSubscriptionCheck);
             
             // Only return codes 100 and 1 count as licensed.
             if ((license == 100) || (license == 1))

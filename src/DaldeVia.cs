@@ -125,11 +125,12 @@ namespace MineBex
 			// Help file and context ID, not used
 		}
 		/// <summary>
-		/// Apply does not clear isDirty, so the page keeps reporting changes after it is applied.
+		/// Applies the changes; the page then reports none, so Outlook disables its Apply button.
 		/// </summary>
 		public void Apply()
 		{
 			MessageBox.Show("Hello World");
+			isDirty = false;
 		}
 		#endregion PropertyPage()
 

@@ -41,6 +41,22 @@ namespace MineBex
 		/// ID assigned to object
 		/// </summary>
 		private int myID;
+
+		/// <summary>
+		/// The ID given to the last wrapper made
+		/// </summary>
+		private static int lastID = 0;
+
+		/// <summary>
+		/// Wraps the explorer, gives it an ID of its own and listens for its Close event
+		/// </summary>
+		public XExplorer(Outlook.Explorer explorer)
+		{
+			myMissing = System.Reflection.Missing.Value;
+			myExplorer = (Outlook.ExplorerClass)explorer;
+			myID = ++lastID;
+			myExplorer.ExplorerEvents_10_Event_Close += new Outlook.ExplorerEvents_10_CloseEventHandler(OnClose);
+		}
 		
 		public int ID 
 		{ 
