@@ -18,8 +18,7 @@ namespace MineBex
             File.Delete(Companion);
             Registry.LocalMachine.CreateSubKey(AppPaths).SetValue("IxleTro E-mail Shredder", AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
 
-            SITSendMessage.GetInstance().ID_APP_SETTINGS();
-
+            Assert.Empty(Answering("OK", () => SITSendMessage.GetInstance().ID_APP_SETTINGS()));
             Assert.Equal(new[] { "36504 0 0" }, Messages);
         }
 

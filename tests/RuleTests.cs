@@ -17,7 +17,7 @@ namespace MineBex
         [Theory]
         [InlineData(2u, true)]
         [InlineData(4u, true)]
-        [InlineData(0u, false)]
+        [InlineData(1u, false)]
         public void LastExplorerClosedShredsAtOnceForFlag2Or4AndDecliningClearsTheFlags(uint flags, bool shredsAtOnce)
         {
             StartLicensed();
@@ -44,7 +44,7 @@ namespace MineBex
         }
 
         [Theory]
-        [InlineData(8u, "Yes", 0, true)]
+        [InlineData(10u, "Yes", 0, true)]
         [InlineData(2u, "No", 1, false)]
         [InlineData(1u, "Yes", 1, true)]
         public void ShutdownPromptsUnlessConfirmedAndShredsOnlyWhenWanted(uint flags, string answer, int prompts, bool shreds)
@@ -52,7 +52,6 @@ namespace MineBex
             StartLicensed();
             SetField("iShredOnShutdown", flags);
             int outlook = Connect.FindWindow(null, "Microsoft Outlook");
-            Host.Run("close");
 
             var texts = Answering(answer, () => Host.Run("quit"));
 

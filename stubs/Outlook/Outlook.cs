@@ -158,7 +158,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// The folder's directory.
         /// </summary>
-        public string FolderPath { get; private set; }
+        internal string FolderPath { get; private set; }
 
         public string Name
         {
@@ -286,7 +286,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// The mail's file.
         /// </summary>
-        public string FilePath { get; private set; }
+        internal string FilePath { get; private set; }
 
         public object Parent
         {
@@ -384,8 +384,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         event ExplorersEvents_NewExplorerEventHandler NewExplorer;
 
-        int Count { get; }
-
         Explorer Add(object Folder);
     }
 
@@ -394,11 +392,6 @@ namespace Microsoft.Office.Interop.Outlook
         internal readonly List<ExplorerClass> Open = new List<ExplorerClass>();
 
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
-
-        public int Count
-        {
-            get { return Open.Count; }
-        }
 
         /// <summary>
         /// Opens an explorer on Folder; it becomes the active one.
