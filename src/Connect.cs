@@ -456,6 +456,13 @@ namespace MineBex
                                     {
                                         MessageBox.Show(ex.ToString(), "IxleTro E-mail Shredder");
                                     }
+                                    finally
+                                    {
+                                        if (key != null)
+                                        {
+                                            key.Close();
+                                        }
+                                    }
                                 }
                             }
                         }
@@ -742,8 +749,9 @@ namespace MineBex
             {
 
                 // Throws if the key or value is absent; the catch reports it.
-                RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IxleTro Security\\Paths\\App Paths", true);
+                RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IxleTro Security\\Paths\\App Paths");
                 string str = (string)key.GetValue("IxleTro E-mail Shredder");
+                key.Close();
 
                 str += "\\Template\\TutorialPage.html";
 
@@ -910,6 +918,13 @@ namespace MineBex
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString(), "IxleTro E-mail Shredder");
+            }
+            finally
+            {
+                if (key != null)
+                {
+                    key.Close();
+                }
             }
 
             SendMessage.ID_CREATE_STATUS_PAGE();

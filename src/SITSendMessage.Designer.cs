@@ -74,6 +74,7 @@ namespace MineBex
 				try
 				{
 					string sFolderPath = (string)rKey.GetValue("IxleTro E-mail Shredder");
+					rKey.Close();
 					if(sFolderPath!="")
 					{
 						Environment.CurrentDirectory=sFolderPath;
@@ -103,6 +104,7 @@ namespace MineBex
 			}
 			else
 			{
+				rKey.Close();
 				MessageBox.Show("You need to install IxleTro E-mail Shredder, in order to secure your Outlook.","IxleTro E-mail Shredder");
 			}
 			return 0;
