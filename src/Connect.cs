@@ -500,7 +500,6 @@ namespace MineBex
             int amount = 0;
 
             Microsoft.Office.Interop.Outlook.MAPIFolder SOSfolder = null;
-            Microsoft.Office.Interop.Outlook.MAPIFolder uppsell = null ;
             foreach (Microsoft.Office.Interop.Outlook.MAPIFolder mapiFolder in applicationObject.Session.Folders )
             {
                 try
@@ -508,10 +507,7 @@ namespace MineBex
                     SOSfolder = null;
                     try
                     {
-
-                        uppsell = (Microsoft.Office.Interop.Outlook.MAPIFolder)mapiFolder;
-
-                        foreach (Microsoft.Office.Interop.Outlook.MAPIFolder item in uppsell.Folders)
+                        foreach (Microsoft.Office.Interop.Outlook.MAPIFolder item in mapiFolder.Folders)
                         {
                             if (item.Name.Equals("IxleTro Shredder"))
                             {
@@ -526,10 +522,9 @@ namespace MineBex
                     {
                         if (delete)
                         {
-                            long bytes = 0;
                             // Sizes must be read before emptying, since the items are gone
                             // afterwards.
-                            bytes = CountEmailsSize(SOSfolder, bytes);
+                            long bytes = CountEmailsSize(SOSfolder, 0);
 
                             // This store's count goes into the total returned and the stored total.
                             int shredded = SITEmptyFolder(SOSfolder, 0);
@@ -560,8 +555,7 @@ namespace MineBex
                                 {
                                     // TotalBytes is stored as a string so it can hold a 64-bit
                                     // total.
-                                    string a = (string)key.GetValue("TotalBytes");
-                                    iBytesAllready = Convert.ToInt64(a);
+                                    iBytesAllready = Convert.ToInt64((string)key.GetValue("TotalBytes"));
                                 }
                                 catch (Exception e)
                                 {
@@ -585,8 +579,7 @@ namespace MineBex
                         }
                         else
                         {
-                            int tempamoutn = 0;
-                            amount += CountEmails(SOSfolder, tempamoutn);
+                            amount += CountEmails(SOSfolder, 0);
                         }
 
                     }
