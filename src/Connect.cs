@@ -232,15 +232,15 @@ namespace MineBex
                 return null;
             }
 
-            Microsoft.Office.Interop.Outlook.MAPIFolder inboxShred = activeExplorer.CurrentFolder;
+            Microsoft.Office.Interop.Outlook.MAPIFolder rootFolder = activeExplorer.CurrentFolder;
             // Traverse up root folder
             try
             {
                 // Climbs Parent until the store root; reading Parent past the root can throw,
                 // which the catch absorbs and leaves the highest folder reached.
-                while (inboxShred.Parent != null)
+                while (rootFolder.Parent != null)
                 {
-                    inboxShred = (Microsoft.Office.Interop.Outlook.MAPIFolder) inboxShred.Parent;
+                    rootFolder = (Microsoft.Office.Interop.Outlook.MAPIFolder) rootFolder.Parent;
                 }
             }
             catch (Exception ex)
@@ -253,7 +253,7 @@ namespace MineBex
             try
             {
                 // check if folder is allready created in root folder
-                foreach (Microsoft.Office.Interop.Outlook.MAPIFolder item in inboxShred.Folders)
+                foreach (Microsoft.Office.Interop.Outlook.MAPIFolder item in rootFolder.Folders)
                 {
                     // Matched by exact, case-sensitive display name, so renaming the folder makes
                     // a new one appear.
@@ -264,7 +264,7 @@ namespace MineBex
                 }
                 if (SOSfolder == null)
                 {
-                    SOSfolder = inboxShred.Folders.Add("IxleTro Shredder", Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderInbox);
+                    SOSfolder = rootFolder.Folders.Add("IxleTro Shredder", Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderInbox);
 
                     SOSfolder.ShowItemCount = Microsoft.Office.Interop.Outlook.OlShowItemCount.olShowTotalItems;
                     // The status page is a local HTML file under the user's application data,
@@ -405,8 +405,8 @@ namespace MineBex
                 {
                     try
                     {
-                        // MAPI property tag read from each store's profile section.
-                        int iDeliveryStoreEntryID = 0x6700001E;
+                        // MAPI property tag PR_PST_PATH, read from each store's profile section.
+                        int iPstPathTag = 0x6700001E;
                         // get profiles
 
                         ProfMan.Profiles profiles = new Profiles();
@@ -425,7 +425,7 @@ namespace MineBex
                                 // program needs their files.
                                 if (service.ServiceName.CompareTo("MSPST MS") == 0 || service.ServiceName.CompareTo("MSUPST MS") == 0)
                                 {
-                                    String registryKeyIndex = "";
+                                    String valueName = "";
 
                                     RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\PST", true);
 
@@ -446,10 +446,10 @@ namespace MineBex
                                                 key.DeleteValue(str);
                                             }
                                         }
-                                        registryKeyIndex = "PST" + newIndex.ToString();
+                                        valueName = "PST" + newIndex.ToString();
                                         // Uses the first provider of the service; a service
                                         // without providers throws and is reported per store.
-                                        key.SetValue(registryKeyIndex, service.Providers[1].ProfSect[iDeliveryStoreEntryID].ToString());
+                                        key.SetValue(valueName, service.Providers[1].ProfSect[iPstPathTag].ToString());
                                         newIndex++;
                                     }
                                     catch (Exception ex)
@@ -475,14 +475,14 @@ namespace MineBex
 
                 // Zero when no top-level window has this exact title.
                 int window_handle = FindWindow(null, "Microsoft Outlook");
-                int restartOutlok = 0;
+                int restartOutlook = 0;
                 if (shouldRestartOutlook)
                 {
-                    restartOutlok = 1;
+                    restartOutlook = 1;
                 }
                 if (bDoShred)
                 {
-                    SendMessage.ID_APP_OUTLOOK_EXIT(window_handle, restartOutlok);
+                    SendMessage.ID_APP_OUTLOOK_EXIT(window_handle, restartOutlook);
                 }
                 else
                 {
@@ -529,7 +529,7 @@ namespace MineBex
                             // This store's count goes into the total returned and the stored total.
                             int shredded = SITEmptyFolder(SOSfolder, 0);
                             amount += shredded;
-                            String registryKeyIndex = "EmailsTotalShred";
+                            String valueName = "EmailsTotalShred";
 
                             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\Status", true);
 
@@ -543,25 +543,25 @@ namespace MineBex
                                 {
                                     // A missing or non-integer stored value throws and is treated
                                     // as zero.
-                                    shredded += (int)key.GetValue(registryKeyIndex);
+                                    shredded += (int)key.GetValue(valueName);
                                 }
                                 catch (Exception e)
                                 {
                                 }
-                                key.SetValue(registryKeyIndex, shredded);
+                                key.SetValue(valueName, shredded);
 
-                                Int64 iBytesAllready = 0;
+                                Int64 iBytesAlready = 0;
                                 try
                                 {
                                     // TotalBytes is stored as a string so it can hold a 64-bit
                                     // total.
-                                    iBytesAllready = Convert.ToInt64((string)key.GetValue("TotalBytes"));
+                                    iBytesAlready = Convert.ToInt64((string)key.GetValue("TotalBytes"));
                                 }
                                 catch (Exception e)
                                 {
                                 }
-                                iBytesAllready += bytes;
-                                key.SetValue("TotalBytes", iBytesAllready.ToString());
+                                iBytesAlready += bytes;
+                                key.SetValue("TotalBytes", iBytesAlready.ToString());
                             }
                             catch (Exception ex)
                             {
@@ -883,7 +883,7 @@ namespace MineBex
             }
 
             // Save status on how many emails and folders we have in our Shred Folders.
-            String registryKeyIndex = "";
+            String valueName = "";
 
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\Status", true);
 
@@ -894,18 +894,18 @@ namespace MineBex
                     key = Registry.CurrentUser.CreateSubKey("Software\\IxleTro Security\\IxleTro E-mail Shredder\\Status");
                 }
 
-                registryKeyIndex = "EmailsToShred";
+                valueName = "EmailsToShred";
                 int amount = CountEmails(shredFolder, 0);
-                key.SetValue(registryKeyIndex, amount);
+                key.SetValue(valueName, amount);
 
-                registryKeyIndex = "FoldersToShred";
+                valueName = "FoldersToShred";
                 amount = CountFolders(shredFolder, 0);
                 if(amount>0){
                     // CountFolders counts each subfolder at its own level and again at its
                     // parent's; the one is subtracted from that total.
                     amount--;
                 }
-                key.SetValue(registryKeyIndex, amount);
+                key.SetValue(valueName, amount);
                 
             }
             catch (Exception ex)
